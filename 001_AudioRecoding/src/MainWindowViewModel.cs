@@ -1,0 +1,705 @@
+using AduSkin.Controls.Metro;
+using AudioRecoding.Model;
+using AudioRecoding.View;
+using AudioRecoding.ViewModel;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
+using Microsoft.WindowsAPICodePack.Shell;
+using NAudio.CoreAudioApi;
+using NAudio.CoreAudioApi.Interfaces;
+using NAudio.Wave;
+using NAudio.Wave.SampleProviders;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows;
+using System.Windows.Threading;
+
+namespace AudioRecoding
+{
+    /// <summary>
+    /// View model for the recorder window: it owns the microphone and speaker captures, the WAV
+    /// writers, the one-second timer and the list of recordings in the output folder.
+    /// </summary>
+    public class MainWindowViewModel : ViewModelBase
+    {
+        /// <summary>
+        /// The device list is built before the endpoint callback is registered, so a state change
+        /// that arrives early finds AudioDeviceViewModels already filled.
+        /// </summary>
+        public MainWindowViewModel(Main main)
+        {
+            ThisWindow = main;
+            ListeningAudioDevices();
+            this.audioDevicesListener = new AudioDevicesListener(this);
+            this.notifyClient = this.audioDevicesListener;
+            this.deviceEnum.RegisterEndpointNotificationCallback(this.notifyClient);
+            InitAudioModels();
+        }
+
+        private MMDeviceEnumerator deviceEnum = new MMDeviceEnumerator();
+        private AudioDevicesListener audioDevicesListener;
+        private IMMNotificationClient notifyClient;
+
+        public Main ThisWindow { get; set; }
+
+        /// <summary>
+        /// Every file in the output folder with an extension in audioTypes is opened once to read
+        /// its length; a file that throws while opening is deleted from disk, not just left out of
+        /// the list.
+        /// </summary>
+        private void InitAudioModels()
+        {
+            // Matching is an exact string compare on the extension, so ".WAV" in upper case is not
+            // listed and is not deleted either.
+            audioTypes = new string[] { ".wav", ".mp4" };
+            outputFolder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "SpeakerRecording");
+
+            if (!Directory.Exists(outputFolder))
+            {
+                Directory.CreateDirectory(outputFolder);
+            }
+            DirectoryInfo file = new DirectoryInfo(outputFolder);
+            var fileInfos = file.GetFiles();
+            var audioList = new List<AudioModel>();
+            foreach (var fileInfo in fileInfos)
+            {
+                try
+                {
+                    var extName = Path.GetExtension(fileInfo.FullName);
+                    var types = audioTypes.Contains(extName);
+                    if (types)
+                    {
+                        AudioFileReader reader = new AudioFileReader(fileInfo.FullName);
+                        audioList.Add(new AudioModel()
+                        {
+                            Id = Guid.NewGuid().ToString(),
+                            AudioTitle = Path.GetFileNameWithoutExtension(fileInfo.FullName),
+                            AudioFileName = fileInfo.FullName,
+                            AudioCreateTime = fileInfo.CreationTime,
+                            AudioTimeSpan = reader.TotalTime
+                        });
+                    }
+                }
+                catch (Exception)
+                {
+                    File.Delete(fileInfo.FullName);
+                }
+            }
+            // Newest first by creation time; MixAudioAndVideo keeps this order by putting each new
+            // recording at the front.
+            AudioModels = new ObservableCollection<AudioModel>(audioList.OrderByDescending(a => a.AudioCreateTime));
+            HasAudio = AudioModels.Count > 0;
+
+            var soundModels = new List<SoundModel>();
+            // Fifty SoundModel entries with Id 1 to 50.
+            for (int i = 0; i < 50; i++)
+            {
+                soundModels.Add(new SoundModel()
+                {
+                   Id = i+1
+                });
+            }
+            SoundModels = new ObservableCollection<SoundModel>(soundModels);
+        }
+        /// <summary>
+        /// Runs on construction and again on the dispatcher whenever AudioDevicesListener sees a
+        /// device state change, so it replaces the collection and the selection each time.
+        /// </summary>
+        internal void ListeningAudioDevices()
+        {
+            var audioDeviceList = new List<AudioDeviceViewModel>();
+            MMDeviceEnumerator enumer = new MMDeviceEnumerator();
+            foreach (var wasapi in enumer.EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.All))
+            {
+                try
+                {
+                    // A capture endpoint is listed once for every WaveIn device whose ProductName
+                    // its FriendlyName starts with, so one endpoint can appear more than once, and
+                    // an endpoint with no such match is left out.
+                    for (int i = 0; i < WaveIn.DeviceCount; i++)
+                    {
+                        var cap = WaveIn.GetCapabilities(i);
+                        if (wasapi.FriendlyName.StartsWith(cap.ProductName))
+                        {
+                            var deviceViewModel = new AudioDeviceViewModel();
+                            deviceViewModel.ThisDevice = wasapi;
+                            deviceViewModel.Description = wasapi.FriendlyName;
+                            audioDeviceList.Add(deviceViewModel);
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    // An endpoint that throws while its name is read is skipped and the rest are
+                    // still listed.
+                    continue;
+                }
+
+            }
+            // With nothing found, a placeholder with no ThisDevice is selected and AudioIsEnable
+            // is set to false. StartRecordCommandExcuted then starts no microphone capture.
+            if (audioDeviceList.Count == 0)
+            {
+                AudioDeviceViewModel viewModel = new AudioDeviceViewModel();
+                viewModel.Description = Common.Core.LanguageHelper.GetValue("NullCaptureDevice");
+                AudioIsEnable = false;
+                SelectedAudioDevice = viewModel;
+                audioDeviceList.Add(viewModel);
+            }
+            else
+            {
+                AudioIsEnable = true;
+                SelectedAudioDevice = audioDeviceList[0];
+            }
+
+            AudioDeviceViewModels = new ObservableCollection<AudioDeviceViewModel>(audioDeviceList);
+        }
+
+        string[] audioTypes;
+
+        #region property
+        public AudioModel CurrentAudioModel
+        {
+            get { return currentAudioModel; }
+            set { Set(ref currentAudioModel, value); }
+        }
+
+        AudioModel currentAudioModel;
+        public bool ShowPlay { get { return showPlay; } set { Set(ref showPlay, value); } }
+        public bool HasAudio { get { return hasAudio; } set { Set(ref hasAudio, value); } }
+
+        bool showPlay = true;
+        bool hasAudio;
+
+        public ObservableCollection<AudioModel> AudioModels
+        {
+            get { return audioModels; }
+            set
+            {
+                Set(ref audioModels, value);
+                HasAudio = AudioModels.Count > 0;
+            }
+        }
+
+        public ObservableCollection<SoundModel> SoundModels
+        {
+            get { return soundModels; }
+            set
+            {
+                Set(ref soundModels, value);
+            }
+        }
+
+        public ObservableCollection<AudioDeviceViewModel> AudioDeviceViewModels
+        {
+            get { return audioDeviceViewModels; }
+            set
+            {
+                Set(ref audioDeviceViewModels, value);
+            }
+        }
+
+        public AudioDeviceViewModel SelectedAudioDevice
+        {
+            get { return selectedAudioDevice; }
+            set
+            {
+                Set(ref selectedAudioDevice, value);
+            }
+        }
+
+        public bool AudioIsEnable
+        {
+            get { return audioIsEnable; }
+            set
+            {
+                Set(ref audioIsEnable, value);
+            }
+        }
+        ObservableCollection<AudioModel> audioModels;
+        ObservableCollection<SoundModel> soundModels;
+        ObservableCollection<AudioDeviceViewModel> audioDeviceViewModels;
+        AudioDeviceViewModel selectedAudioDevice;
+        bool audioIsEnable;
+
+        private bool startRecord = true;
+        /// <summary>
+        /// 是否是开始录制状态
+        /// </summary>
+        public bool StartRecord
+        {
+            get { return startRecord; }
+            set { Set(ref startRecord, value); }
+        }
+
+        private bool pauseRecord = false;
+        /// <summary>
+        /// 是否是暂停状态
+        /// </summary>
+        public bool PauseRecord
+        {
+            get { return pauseRecord; }
+            set { Set(ref pauseRecord, value); }
+        }
+
+        private bool stopRecord = false;
+        /// <summary>
+        /// 是否是停止状态
+        /// </summary>
+        public bool StopRecord
+        {
+            get { return stopRecord; }
+            set { Set(ref stopRecord, value); }
+        }
+
+        private bool isRecordSpeaker = false;
+        /// <summary>
+        /// 是否录制扬声器
+        /// </summary>
+        public bool IsRecordSpeaker
+        {
+            get { return isRecordSpeaker; }
+            set { Set(ref isRecordSpeaker, value); }
+        }
+
+        TimeSpan recordTime = TimeSpan.Zero;
+        /// <summary>
+        /// 录制时间
+        /// </summary>
+        public TimeSpan RecordTime
+        {
+            get { return recordTime; }
+            set { Set(ref recordTime, value); }
+        }
+
+        private bool loadingVisibility = false;
+        public bool LoadingVisibility
+        {
+            get { return loadingVisibility; }
+            set { Set(ref loadingVisibility, value); }
+        }
+
+        public RelayCommand<RecordSoundModel> StartRecordCommand
+        {
+            get
+            {
+                return new RelayCommand<RecordSoundModel>(StartRecordCommandExcuted);
+            }
+        }
+        public RelayCommand PauseRecordCommand
+        {
+            get
+            {
+                return new RelayCommand(PauseRecordCommandExcuted);
+            }
+        }
+        /// <summary>
+        /// Only flips the button flags. _recorderState stays Recording, so both captures keep
+        /// writing.
+        /// </summary>
+        private void PauseRecordCommandExcuted()
+        {
+            StartRecord = true;
+            PauseRecord = false;
+            StopRecord = true;
+        }
+
+        public RelayCommand StopRecordCommand
+        {
+            get
+            {
+                return new RelayCommand(StopRecordCommandExcuted);
+            }
+        }
+        /// <summary>
+        /// Reached from the stop button, from the time limit in OnTick, and from each capture's
+        /// RecordingStopped handler. The NotRecording check makes the later calls return early, so
+        /// the mix thread starts only once per recording.
+        /// </summary>
+        private void StopRecordCommandExcuted()
+        {
+            StartRecord = true;
+            PauseRecord = false;
+            StopRecord = false;
+            if (_recorderState == RecorderState.NotRecording)
+                return;
+            _recorderState = RecorderState.NotRecording;
+            if (this.SpeakerCapture != null)
+            {
+                this.SpeakerCapture.StopRecording();
+
+            }
+            if (this.MicrophoneCapture != null)
+            {
+                this.MicrophoneCapture.StopRecording();
+
+            }
+
+            // The mix runs on a foreground thread, so the process stays alive until the mixed file
+            // is written.
+            Thread thread = new Thread(() =>
+            {
+                MixAudioAndVideo();
+            })
+            { IsBackground = false };
+            thread.Start();
+
+            // RecordTimeSpan must go back to zero as well, because OnTick adds to it and compares
+            // it with the limit.
+            RecordTime = TimeSpan.Zero;
+            RecordTimeSpan = TimeSpan.Zero;
+            if (dispatcherTimer != null && dispatcherTimer.IsEnabled)
+            {
+                dispatcherTimer.Stop();
+            }
+        }
+        /// <summary>
+        /// Waits for the microphone writer to be disposed, then mixes in the speaker file if one
+        /// was recorded. The result replaces the microphone file under its numbered name.
+        /// </summary>
+        private void MixAudioAndVideo()
+        {
+            try
+            {
+                var selectedCaptureDevice = SelectedAudioDevice.ThisDevice;
+                // This spins on a field that is set by the RecordingStopped handler. It only exits
+                // once microphoneCompleted is true.
+                while (true)
+                {
+                    if (microphoneCompleted)
+                        break;
+                    else
+                        continue;
+                }
+
+                var fileName1 = Path.Combine(outputFolder, captureDeviceFileName);
+                var fileName2 = Path.Combine(outputFolder, captureDeviceFileName);
+
+                if (IsRecordSpeaker)
+                {
+                    //Speaker 
+                    var fileName3 = Path.Combine(outputFolder, speakerCaptureFileName);
+                    var mixedFileName = Path.Combine(outputFolder, GetFileName());
+                    // Both files are read as float samples by AudioFileReader.
+                    // MixingSampleProvider accepts them only if they share a sample rate and
+                    // channel count, which is why StartRecordCommandExcuted gives the microphone
+                    // the speaker's WaveFormat.
+                    using (var captureDevice = new AudioFileReader(fileName2))
+                    using (var speakerAudio = new AudioFileReader(fileName3))
+                    {
+
+                        var mixer = new MixingSampleProvider(new[] { captureDevice, speakerAudio });
+                        // The mix is written as 16-bit PCM to a GUID name first. Both sources are
+                        // deleted and the mix is then moved to the microphone's name, so the
+                        // numbered title stays the same.
+                        WaveFileWriter.CreateWaveFile16(mixedFileName, mixer);
+                    }
+                    File.Delete(fileName2);
+                    File.Delete(fileName3);
+                    File.Move(mixedFileName, fileName1);
+
+                }
+
+                var audioModel = GetAudioModel(fileName1);
+
+                // A file that cannot be reopened is reported in a dialog and deleted.
+                if (audioModel == null)
+                {
+                    Application.Current.Dispatcher.Invoke(() =>
+                   {
+                       CustomDialog customDialog = new CustomDialog(Common.Core.LanguageHelper.GetValue("AudioRecodFail"), Common.Core.LanguageHelper.GetValue("AudioRecodDialog"), false);
+                       customDialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                       customDialog.Owner = Application.Current.MainWindow;
+                       customDialog.ShowDialog();
+                   });
+                    File.Delete(fileName1);
+                }
+                else
+                {
+                    // The new model goes to the front, selected, and every existing model is
+                    // deselected. The collection is replaced rather than changed in place, which
+                    // raises the property change once.
+                    Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        audioModel.IsSelected = true;
+                        List<AudioModel> list = new List<AudioModel>();
+                        list.Add(audioModel);
+                        foreach (AudioModel model in AudioModels)
+                        {
+                            model.IsSelected = false;
+                            list.Add(model);
+                        }
+                        AudioModels = new ObservableCollection<AudioModel>(list);
+                        HasAudio = AudioModels.Count > 0;
+                    });
+                }
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                // Both flags are reset even after a failure, so the wait loop on the next stop
+                // does not pass before that recording's writer is closed.
+                this.speakerCompleted = false;
+                this.microphoneCompleted = false;
+            }
+        }
+        /// <summary>
+        /// Returns null if the file is missing or unreadable as audio.
+        /// </summary>
+        AudioModel GetAudioModel(string fileName)
+        {
+            try
+            {
+                FileInfo file = new FileInfo(fileName);
+                AudioFileReader reader = new AudioFileReader(fileName);
+                return new AudioModel()
+                {
+                    Id = Guid.NewGuid().ToString(),
+                    AudioTitle = Path.GetFileNameWithoutExtension(file.FullName),
+                    AudioFileName = file.FullName,
+                    AudioCreateTime = file.CreationTime,
+                    AudioTimeSpan = reader.TotalTime
+                };
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+
+        }
+
+        WaveInEvent MicrophoneCapture;
+        WasapiLoopbackCapture SpeakerCapture;
+        WaveFileWriter captureWriter;
+        private RecorderState _recorderState { get; set; }
+        WaveFileWriter speakerWriter;
+
+        string captureDeviceFileName;
+        string speakerCaptureFileName;
+
+        string outputFolder;
+        bool speakerCompleted = false;
+        bool microphoneCompleted = false;
+        /// <summary>
+        /// The captures are created only while their fields are null. The RecordingStopped handlers
+        /// set them back to null, so each start after a full stop builds new captures and writers.
+        /// </summary>
+        public void StartRecordCommandExcuted(RecordSoundModel model)
+        {
+            StartRecord = false;
+            PauseRecord = true;
+            StopRecord = true;
+            _recorderState = RecorderState.Recording;
+            // The timer is made once and reused; stop only halts it.
+            if (dispatcherTimer == null)
+                dispatcherTimer = new DispatcherTimer(new TimeSpan(0, 0, 1), DispatcherPriority.Normal, OnTick, Application.Current.Dispatcher);
+            dispatcherTimer.Start();
+
+            if (IsRecordSpeaker)
+            {
+                speakerCaptureFileName = GetFileName();
+                if (this.SpeakerCapture == null)
+                {
+                    this.SpeakerCapture = new WasapiLoopbackCapture();
+                    var writer = new WaveFileWriter(System.IO.Path.Combine(outputFolder, speakerCaptureFileName), this.SpeakerCapture.WaveFormat);
+                    this.SpeakerCapture.DataAvailable += (s, a) =>
+                    {
+                        if (this._recorderState != RecorderState.Recording)
+                        {
+                            return;
+                        }
+
+                        // A callback with no bytes recorded still writes half of the buffer to the
+                        // speaker file.
+                        if (a.BytesRecorded == 0)
+                        {
+                            writer.Write(a.Buffer, 0, a.Buffer.Length / 2);
+                            return;
+                        }
+
+                        writer.Write(a.Buffer, 0, a.BytesRecorded);
+                    };
+
+
+                    SpeakerCapture.RecordingStopped += (s, a) =>
+                    {
+                        writer.Dispose();
+                        writer = null;
+                        SpeakerCapture.Dispose();
+                        SpeakerCapture = null;
+                        this.speakerCompleted = true;
+                        StopRecordCommandExcuted();
+                    };
+
+                    SpeakerCapture.StartRecording();
+                }
+            }
+            if (SelectedAudioDevice.ThisDevice != null)
+            {
+                if (this.MicrophoneCapture == null)
+                {
+                    // DeviceNumber is always 0, whichever device is selected; SelectedAudioDevice
+                    // only decides whether the microphone is recorded at all.
+                    this.MicrophoneCapture = new WaveInEvent { DeviceNumber = 0 };
+                    if (IsRecordSpeaker)
+                    {//一定要保持统一格式，否则会出现噪音
+                        // The speaker capture was created above in this same call, because
+                        // IsRecordSpeaker is true here.
+                        this.MicrophoneCapture.WaveFormat = this.SpeakerCapture.WaveFormat;
+                    }
+                    else
+                    {
+                        this.MicrophoneCapture.WaveFormat = new WaveFormat(model.SampleRate, model.Channel);
+                    }
+                    // The microphone file carries the numbered user-visible name, and it becomes
+                    // the final recording.
+                    captureDeviceFileName = CreateFileName();
+                    var writer = new WaveFileWriter(System.IO.Path.Combine(outputFolder, captureDeviceFileName), this.MicrophoneCapture.WaveFormat);
+                    this.MicrophoneCapture.DataAvailable += (s, a) =>
+                    {
+
+                        if (this._recorderState != RecorderState.Recording)
+                        {
+                            return;
+                        }
+
+                        writer.Write(a.Buffer, 0, a.BytesRecorded);
+
+                    };
+
+                    this.MicrophoneCapture.RecordingStopped += (s, a) =>
+                    {
+                        writer.Dispose();
+                        writer = null;
+                        this.MicrophoneCapture.Dispose();
+                        this.MicrophoneCapture = null;
+                        this.microphoneCompleted = true;
+                        StopRecordCommandExcuted();
+                    };
+
+                    MicrophoneCapture.StartRecording();
+                }
+
+            }
+        }
+
+        TimeSpan RecordTimeSpan;
+
+        DispatcherTimer dispatcherTimer;
+
+        private string timeLimit;
+
+        public string TimeLimit { get => timeLimit; set { timeLimit = value; RaisePropertyChanged(() => TimeLimit); } }
+
+        /// <summary>
+        /// TimeLimit is read as whole minutes. The stop fires on the first tick past the limit; for
+        /// example, "2" gives 120 seconds and stops at tick 121. Convert.ToInt32 throws on text
+        /// that is not a number.
+        /// </summary>
+        private void OnTick(object sender, EventArgs e)
+        {
+            RecordTimeSpan += TimeSpan.FromSeconds(1.0);
+            RecordTime = RecordTimeSpan;
+            if (!string.IsNullOrWhiteSpace(TimeLimit))
+            {
+                var limitSeconds = Convert.ToInt32(TimeLimit) * 60;
+                if (RecordTimeSpan.TotalSeconds > limitSeconds)
+                {
+                    StopRecordCommandExcuted();
+                }
+            }
+        }
+
+        string GetFileName()
+        {
+            return Guid.NewGuid().ToString() + ".wav";
+        }
+
+        /// <summary>
+        /// Counts the files whose name starts with the localized "AudioRecord" text and begins at
+        /// that count. With two such files, for example, it tries "name(2)" first.
+        /// </summary>
+        string CreateFileName()
+        {
+            DirectoryInfo file = new DirectoryInfo(outputFolder);
+            var fileInfos = file.GetFiles();
+            var audioList = new List<AudioModel>();
+            int index = 0;
+            string fileName = "";
+            string name = Common.Core.LanguageHelper.GetValue("AudioRecord");
+            foreach (var fileInfo in fileInfos)
+            {
+                var fileName1 = Path.GetFileNameWithoutExtension(fileInfo.FullName);
+                if (fileName1.StartsWith(name))
+                {
+                    index += 1;
+                }
+            }
+
+            FileName(fileInfos, name, index, out string uniqueName);
+            fileName = uniqueName;
+            fileName = fileName + ".wav";
+            return fileName;
+        }
+
+        /// <summary>
+        /// Adds 1 to index and tries again until no file in the folder has the same name without
+        /// its extension. The check uses the file list taken before this call.
+        /// </summary>
+        void FileName(FileInfo[] fileInfos, string name, int index, out string fileName)
+        {
+            string filename = index > 0 ? string.Format("{0}({1})", name, index) : name;
+            fileName = filename;
+
+            if (fileInfos.Where(f => Path.GetFileNameWithoutExtension(f.FullName) == filename).Count() > 0)
+            {
+                index += 1;
+                FileName(fileInfos, name, index, out fileName);
+            }
+        }
+        #endregion
+    }
+
+    public class AudioDevicesListener : IMMNotificationClient
+    {
+        MainWindowViewModel ViewModel { get; set; }
+        public AudioDevicesListener(MainWindowViewModel viewModel)
+        {
+            this.ViewModel = viewModel;
+        }
+
+        void IMMNotificationClient.OnDefaultDeviceChanged(DataFlow flow, Role role, string defaultDeviceId)
+        {
+
+        }
+
+        void IMMNotificationClient.OnDeviceAdded(string pwstrDeviceId)
+        {
+
+        }
+
+        void IMMNotificationClient.OnDeviceRemoved(string deviceId)
+        {
+
+        }
+
+        void IMMNotificationClient.OnDeviceStateChanged(string deviceId, DeviceState newState)
+        {
+            this.ViewModel.ThisWindow.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                this.ViewModel.ListeningAudioDevices();
+            }));
+        }
+
+        void IMMNotificationClient.OnPropertyValueChanged(string pwstrDeviceId, PropertyKey key)
+        {
+
+        }
+    }
+}
