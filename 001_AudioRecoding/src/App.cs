@@ -34,6 +34,12 @@ namespace AudioRecoding
         private long UPdateTime;
         public static long FirstInstallTime;
 
+        private void Application_Startup(object sender, StartupEventArgs e)
+        {
+            AddExceptionAnalysis();
+            new MainWindow().Show();
+        }
+
         private void AddExceptionAnalysis()
         {
             DirectoryInfo directory = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);

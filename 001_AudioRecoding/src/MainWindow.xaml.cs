@@ -3,6 +3,7 @@ using AudioRecoding.Model;
 using AudioRecoding.View;
 using AudioRecoding.ViewModel;
 using Common.Core;
+using GalaSoft.MvvmLight.Ioc;
 using NAudio.CoreAudioApi.Interfaces;
 using System;
 using System.Windows;
@@ -24,7 +25,10 @@ namespace AudioRecoding
         public MainWindow()
         {
             this.InitializeComponent();
-            this.DataContext = new MainViewModel(this);
+            var viewModel = new MainWindowViewModel(this);
+            // Home and the recordings reach this same view model through App.Locator.Home.
+            SimpleIoc.Default.Register(() => viewModel);
+            this.DataContext = viewModel;
             this.Loaded += MainWindow_Loaded;
 
             this.Closed += MainWindow_Closed;
@@ -54,6 +58,8 @@ namespace AudioRecoding
 
         private void BtnMore_Click(object sender, RoutedEventArgs e)
         {
+            title.btnMore.ContextMenu.PlacementTarget = title.btnMore;
+            title.btnMore.ContextMenu.IsOpen = true;
         }
 
         private void Title_HideEvent()

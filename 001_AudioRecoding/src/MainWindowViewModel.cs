@@ -4,7 +4,6 @@ using AudioRecoding.View;
 using AudioRecoding.ViewModel;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.WindowsAPICodePack.Shell;
 using NAudio.CoreAudioApi;
 using NAudio.CoreAudioApi.Interfaces;
 using NAudio.Wave;
@@ -30,7 +29,7 @@ namespace AudioRecoding
         /// The device list is built before the endpoint callback is registered, so a state change
         /// that arrives early finds AudioDeviceViewModels already filled.
         /// </summary>
-        public MainWindowViewModel(Main main)
+        public MainWindowViewModel(MainWindow main)
         {
             ThisWindow = main;
             ListeningAudioDevices();
@@ -44,7 +43,7 @@ namespace AudioRecoding
         private AudioDevicesListener audioDevicesListener;
         private IMMNotificationClient notifyClient;
 
-        public Main ThisWindow { get; set; }
+        public MainWindow ThisWindow { get; set; }
 
         /// <summary>
         /// Every file in the output folder with an extension in audioTypes is opened once to read

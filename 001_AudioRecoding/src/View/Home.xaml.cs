@@ -126,6 +126,8 @@ namespace AudioRecoding.View
         private void btnMore_Click(object sender, RoutedEventArgs e)
         {
             Button btnMore = (Button)sender;
+            // A button click does not select its row, and delete acts on the selected row.
+            audioList.SelectedItem = btnMore.DataContext;
             btnMore.ContextMenu.PlacementTarget = btnMore;
             btnMore.ContextMenu.HorizontalOffset = 60;
             btnMore.ContextMenu.Placement = System.Windows.Controls.Primitives.PlacementMode.Left;

@@ -20,18 +20,18 @@ namespace AudioRecoding.ViewModel
             #region ViewModel
 
             // SimpleIoc returns one shared instance per type, so every Home or Main read gives the
-            // same view model.
-            GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.Register<HomeViewModel>();
+            // same view model. Home's MainWindowViewModel needs its window, so MainWindow
+            // registers it.
 
             GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.Register<DeviceViewModel>();
             #endregion
         }
 
-        public HomeViewModel Home
+        public MainWindowViewModel Home
         {
             get
             {
-                return ServiceLocator.Current.GetInstance<HomeViewModel>();
+                return ServiceLocator.Current.GetInstance<MainWindowViewModel>();
             }
         }
         public DeviceViewModel Main

@@ -1,0 +1,9 @@
+namespace Common.Core
+{
+    /// <summary>
+    /// 窗口状态
+    /// </summary>
+    public class WindowStatus
+    {
+    }
+}
