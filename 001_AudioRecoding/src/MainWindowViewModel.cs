@@ -72,7 +72,8 @@ namespace AudioRecoding
                     var types = audioTypes.Contains(extName);
                     if (types)
                     {
-                        AudioFileReader reader = new AudioFileReader(fileInfo.FullName);
+                        // Disposed at the end of this block, so the listed file is not left open.
+                        using AudioFileReader reader = new AudioFileReader(fileInfo.FullName);
                         audioList.Add(new AudioModel()
                         {
                             Id = Guid.NewGuid().ToString(),
@@ -297,14 +298,17 @@ namespace AudioRecoding
             }
         }
         /// <summary>
-        /// Only flips the button flags. _recorderState stays Recording, so both captures keep
-        /// writing.
+        /// Both captures keep running but write nothing while _recorderState is Paused, and the
+        /// timer stops, so RecordTime and the time limit stand still. Start resumes into the same
+        /// files.
         /// </summary>
         private void PauseRecordCommandExcuted()
         {
             StartRecord = true;
             PauseRecord = false;
             StopRecord = true;
+            _recorderState = RecorderState.Paused;
+            dispatcherTimer.Stop();
         }
 
         public RelayCommand StopRecordCommand
@@ -456,7 +460,7 @@ namespace AudioRecoding
             try
             {
                 FileInfo file = new FileInfo(fileName);
-                AudioFileReader reader = new AudioFileReader(fileName);
+                using AudioFileReader reader = new AudioFileReader(fileName);
                 return new AudioModel()
                 {
                     Id = Guid.NewGuid().ToString(),
@@ -487,7 +491,8 @@ namespace AudioRecoding
         bool microphoneCompleted = false;
         /// <summary>
         /// The captures are created only while their fields are null. The RecordingStopped handlers
-        /// set them back to null, so each start after a full stop builds new captures and writers.
+        /// set them back to null, so each start after a full stop builds new captures and writers,
+        /// and a start after a pause records on into the same files.
         /// </summary>
         public void StartRecordCommandExcuted(RecordSoundModel model)
         {
@@ -502,9 +507,9 @@ namespace AudioRecoding
 
             if (IsRecordSpeaker)
             {
-                speakerCaptureFileName = GetFileName();
                 if (this.SpeakerCapture == null)
                 {
+                    speakerCaptureFileName = GetFileName();
                     this.SpeakerCapture = new WasapiLoopbackCapture();
                     var writer = new WaveFileWriter(System.IO.Path.Combine(outputFolder, speakerCaptureFileName), this.SpeakerCapture.WaveFormat);
                     this.SpeakerCapture.DataAvailable += (s, a) =>

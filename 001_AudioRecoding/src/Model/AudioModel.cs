@@ -302,12 +302,20 @@ namespace AudioRecoding.Model
 
         public void UpdateName(string title)
         {
+            // Releases the player and reader as Delete does, so the file can be moved; the next
+            // Play opens it again under its new name.
+            cancellationToken?.Cancel();
             try
             {
-                // Copies rather than moves. "memo" gives Documents\SpeakerRecording\memo.wav, the
-                // old file stays, and AudioFileName keeps its old value.
+                player?.Dispose();
+                reader?.Dispose();
+                player = null;
+                reader = null;
+                // Moves the file: "memo" gives Documents\SpeakerRecording\memo.wav, and
+                // AudioFileName follows it.
                 string newAudioFileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "SpeakerRecording", title + ".wav");
-                File.Copy(AudioFileName, newAudioFileName);
+                File.Move(AudioFileName, newAudioFileName);
+                AudioFileName = newAudioFileName;
             }
             catch { }
 
