@@ -26,7 +26,7 @@ namespace AudioRecoding.Tests
             AppHelper.CurrentChannel = ReleaseChannel.Lenovo;
             LocalCacheHelper.SaveUserInfo(new UserInfo { UserID = "u1", DisplayName = "张三", LoginWay = ReleaseChannel.Lenovo, UpdateTime = DateTime.Now }, ReleaseChannel.Lenovo);
 
-            Assert.DoesNotContain("u1", (string)AppHelper.GetRegistryValue("Lenovo", "UserInfo"));
+            Assert.DoesNotContain("\"UserID\"", (string)AppHelper.GetRegistryValue("Lenovo", "UserInfo"));
             var info = LocalCacheHelper.ReadUserInfo();
             Assert.Equal("u1", info.UserID);
             Assert.Equal("张三", info.DisplayName);
