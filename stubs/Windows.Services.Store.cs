@@ -26,11 +26,9 @@ namespace Windows.Services.Store
 
         public static readonly Dictionary<string, StoreProduct> UserCollection = new Dictionary<string, StoreProduct>();
 
-        public User User { get; private set; }
-
         public static StoreContext GetForUser(User user)
         {
-            return new StoreContext { User = user };
+            return new StoreContext();
         }
 
         public Task<StoreAppLicense> GetAppLicenseAsync()
