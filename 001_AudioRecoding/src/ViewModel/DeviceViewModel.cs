@@ -182,7 +182,7 @@ namespace AudioRecoding.ViewModel
                 ProductInformationModel productInformation = null;
                 // Products without an entry for the chosen culture, including the null case, use
                 // their "en-US" text, so every product needs an "en-US" entry.
-                if (item.MultiLanguageDictionary.Keys.Contains(lang))
+                if (lang != null && item.MultiLanguageDictionary.Keys.Contains(lang))
                 {
                     productInformation = item.MultiLanguageDictionary[lang];
                 }
