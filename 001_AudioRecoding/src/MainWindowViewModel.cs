@@ -47,13 +47,12 @@ namespace AudioRecoding
 
         /// <summary>
         /// Every file in the output folder with an extension in audioTypes is opened once to read
-        /// its length; a file that throws while opening is deleted from disk, not just left out of
-        /// the list.
+        /// its length; a file that throws while opening is left out of the list and stays on disk.
         /// </summary>
         private void InitAudioModels()
         {
             // Matching is an exact string compare on the extension, so ".WAV" in upper case is not
-            // listed and is not deleted either.
+            // listed.
             audioTypes = new string[] { ".wav", ".mp4" };
             outputFolder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "SpeakerRecording");
 
@@ -86,7 +85,7 @@ namespace AudioRecoding
                 }
                 catch (Exception)
                 {
-                    File.Delete(fileInfo.FullName);
+                    // A locked or undecodable file is the user's: it is skipped, not deleted.
                 }
             }
             // Newest first by creation time; MixAudioAndVideo keeps this order by putting each new
@@ -361,22 +360,23 @@ namespace AudioRecoding
             }
         }
         /// <summary>
-        /// Waits for the microphone writer to be disposed, then mixes in the speaker file if one
-        /// was recorded. The result replaces the microphone file under its numbered name.
+        /// Waits for the capture writers to be disposed, then mixes in the speaker file if one was
+        /// recorded. The result replaces the microphone file under its numbered name.
         /// </summary>
         private void MixAudioAndVideo()
         {
             try
             {
                 var selectedCaptureDevice = SelectedAudioDevice.ThisDevice;
-                // This spins on a field that is set by the RecordingStopped handler. It only exits
-                // once microphoneCompleted is true.
+                // Waits for the RecordingStopped handlers of the captures that were started, so both
+                // writers are disposed before their files are read; a capture that was never
+                // started (its field is null) is not waited for.
                 while (true)
                 {
-                    if (microphoneCompleted)
+                    if ((microphoneCompleted || MicrophoneCapture == null) && (speakerCompleted || SpeakerCapture == null))
                         break;
                     else
-                        continue;
+                        Thread.Sleep(10);
                 }
 
                 var fileName1 = Path.Combine(outputFolder, captureDeviceFileName);
@@ -443,6 +443,12 @@ namespace AudioRecoding
             }
             catch (Exception)
             {
+                // A failure while mixing, moving or reading the recording is reported, not dropped.
+                Application.Current.Dispatcher.Invoke(() => new CustomDialog(Common.Core.LanguageHelper.GetValue("AudioRecodFail"), Common.Core.LanguageHelper.GetValue("AudioRecodDialog"), false)
+                {
+                    WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                    Owner = Application.Current.MainWindow
+                }.ShowDialog());
             }
             finally
             {
@@ -519,10 +525,11 @@ namespace AudioRecoding
                             return;
                         }
 
-                        // A callback with no bytes recorded still writes half of the buffer to the
-                        // speaker file.
+                        // A callback with no bytes recorded (silence) still writes half of the buffer,
+                        // cleared to zeros, to the speaker file, so it keeps pace with the microphone.
                         if (a.BytesRecorded == 0)
                         {
+                            Array.Clear(a.Buffer, 0, a.Buffer.Length / 2);
                             writer.Write(a.Buffer, 0, a.Buffer.Length / 2);
                             return;
                         }
@@ -548,9 +555,9 @@ namespace AudioRecoding
             {
                 if (this.MicrophoneCapture == null)
                 {
-                    // DeviceNumber is always 0, whichever device is selected; SelectedAudioDevice
-                    // only decides whether the microphone is recorded at all.
-                    this.MicrophoneCapture = new WaveInEvent { DeviceNumber = 0 };
+                    // The WaveIn device whose ProductName the selected endpoint's name starts with, as
+                    // the device list matches them; 0 when none does.
+                    this.MicrophoneCapture = new WaveInEvent { DeviceNumber = Enumerable.Range(0, WaveIn.DeviceCount).FirstOrDefault(i => SelectedAudioDevice.Description.StartsWith(WaveIn.GetCapabilities(i).ProductName)) };
                     if (IsRecordSpeaker)
                     {//一定要保持统一格式，否则会出现噪音
                         // The speaker capture was created above in this same call, because
@@ -603,16 +610,16 @@ namespace AudioRecoding
 
         /// <summary>
         /// TimeLimit is read as whole minutes. The stop fires on the first tick past the limit; for
-        /// example, "2" gives 120 seconds and stops at tick 121. Convert.ToInt32 throws on text
-        /// that is not a number.
+        /// example, "2" gives 120 seconds and stops at tick 121. Text that is not a number sets no
+        /// limit.
         /// </summary>
         private void OnTick(object sender, EventArgs e)
         {
             RecordTimeSpan += TimeSpan.FromSeconds(1.0);
             RecordTime = RecordTimeSpan;
-            if (!string.IsNullOrWhiteSpace(TimeLimit))
+            if (int.TryParse(TimeLimit, out int limitMinutes))
             {
-                var limitSeconds = Convert.ToInt32(TimeLimit) * 60;
+                var limitSeconds = limitMinutes * 60;
                 if (RecordTimeSpan.TotalSeconds > limitSeconds)
                 {
                     StopRecordCommandExcuted();
