@@ -111,14 +111,13 @@ namespace AudioRecoding
         internal void ListeningAudioDevices()
         {
             var audioDeviceList = new List<AudioDeviceViewModel>();
-            MMDeviceEnumerator enumer = new MMDeviceEnumerator();
-            foreach (var wasapi in enumer.EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.All))
+            using MMDeviceEnumerator enumer = new MMDeviceEnumerator();
+            foreach (var wasapi in enumer.EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.Active))
             {
                 try
                 {
-                    // A capture endpoint is listed once for every WaveIn device whose ProductName
-                    // its FriendlyName starts with, so one endpoint can appear more than once, and
-                    // an endpoint with no such match is left out.
+                    // An active capture endpoint is listed once, for the first WaveIn device whose
+                    // ProductName its FriendlyName starts with; one with no such match is left out.
                     for (int i = 0; i < WaveIn.DeviceCount; i++)
                     {
                         var cap = WaveIn.GetCapabilities(i);
@@ -128,6 +127,7 @@ namespace AudioRecoding
                             deviceViewModel.ThisDevice = wasapi;
                             deviceViewModel.Description = wasapi.FriendlyName;
                             audioDeviceList.Add(deviceViewModel);
+                            break;
                         }
                     }
                 }

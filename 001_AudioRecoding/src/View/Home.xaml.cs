@@ -58,10 +58,9 @@ namespace AudioRecoding.View
             List<AudioDeviceViewModel> AudioDevices = new List<AudioDeviceViewModel>();//子控件以填充到全局设备列存储备份
             
             //检查Endpoint下的设备
-            MMDeviceEnumerator deviceEnum = new MMDeviceEnumerator();
-            // DeviceState.All includes disabled and unplugged endpoints; an endpoint that throws
-            // is skipped silently.
-            foreach (var endpoint in deviceEnum.EnumerateAudioEndPoints(NAudio.CoreAudioApi.DataFlow.Capture, DeviceState.All))
+            using MMDeviceEnumerator deviceEnum = new MMDeviceEnumerator();
+            // Only active endpoints; an endpoint that throws is skipped silently.
+            foreach (var endpoint in deviceEnum.EnumerateAudioEndPoints(NAudio.CoreAudioApi.DataFlow.Capture, DeviceState.Active))
             {
                 try
                 {
@@ -70,13 +69,14 @@ namespace AudioRecoding.View
                     {
                         WaveInCapabilities capabilities = WaveIn.GetCapabilities(i);
                         // WaveIn product names are cut to 31 characters, hence the prefix match;
-                        // an endpoint matching several waveIn devices is added once per match.
+                        // an endpoint is added once, for its first matching waveIn device.
                         if (endpoint.FriendlyName.StartsWith(capabilities.ProductName))
                         {
                             AudioDeviceViewModel device = new AudioDeviceViewModel();
                             device.ThisDevice = endpoint;
                             device.Description = endpoint.FriendlyName;
                             AudioDevices.Add(device);
+                            break;
                         }
                     }
                 }
@@ -109,6 +109,10 @@ namespace AudioRecoding.View
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
+                // Items can be changed only once ItemsSource is released, and the plain text
+                // placeholder is shown without the device DisplayMemberPath.
+                comboWaveInDevice.ItemsSource = null;
+                comboWaveInDevice.DisplayMemberPath = null;
                 comboWaveInDevice.Items.Clear();
                 comboWaveInDevice.Items.Add(LanguageHelper.GetValue("NullCaptureDevice"));
                 audoiControl.IsEnabled = false;

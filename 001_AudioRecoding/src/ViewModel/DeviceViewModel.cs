@@ -68,10 +68,9 @@ namespace AudioRecoding.ViewModel
         public void DeviceChangeAction()
         {
             List<AudioDeviceViewModel> audioDeviceViewModels = new List<AudioDeviceViewModel>();
-            var enumerator = new MMDeviceEnumerator();
-            // DeviceState.All also includes endpoints that are disabled, unplugged or not present,
-            // not just active ones.
-            foreach (MMDevice endpoint in enumerator.EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.All))
+            using var enumerator = new MMDeviceEnumerator();
+            // Only active endpoints: disabled, unplugged or absent ones cannot be recorded.
+            foreach (MMDevice endpoint in enumerator.EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.Active))
             {
                 // Any exception while reading one endpoint or the WaveIn capabilities skips only
                 // that endpoint, and enumeration goes on with the next one.
@@ -80,15 +79,16 @@ namespace AudioRecoding.ViewModel
                     for (int i = 0; i < WaveInEvent.DeviceCount; i++)
                     {
                         var capture = WaveInEvent.GetCapabilities(i);
-                        // An endpoint is kept when its friendly name begins with the product name
-                        // of a WaveIn capture device, so only capture endpoints that WaveIn also
-                        // reports are listed.
+                        // An endpoint is kept once when its friendly name begins with the product
+                        // name of a WaveIn capture device, so only capture endpoints that WaveIn
+                        // also reports are listed.
                         if (endpoint.FriendlyName.StartsWith(capture.ProductName))
                         {
                             AudioDeviceViewModel audioDeviceViewModel = new AudioDeviceViewModel();
                             audioDeviceViewModel.ThisDevice = endpoint;
                             audioDeviceViewModel.Description = endpoint.FriendlyName;
                             audioDeviceViewModels.Add(audioDeviceViewModel);
+                            break;
                         }
                     }
                 }
