@@ -44,6 +44,35 @@ namespace AudioRecoding.Tests
         }
 
         [Fact]
+        public void RenameKeepsTheExtensionOfTheFile()
+        {
+            File.WriteAllText(Path.Combine(folder, name + ".mp4"), "video");
+            var video = new AudioModel { AudioTitle = name, AudioFileName = Path.Combine(folder, name + ".mp4") };
+
+            video.UpdateName(name + "-renamed");
+
+            Assert.Equal(Path.Combine(folder, name + "-renamed.mp4"), video.AudioFileName);
+            Assert.Equal("video", File.ReadAllText(video.AudioFileName));
+        }
+
+        [Fact]
+        public void RenameOntoAnExistingFileChangesNothingAndTheTitleGoesBack()
+        {
+            var taken = Path.Combine(folder, name + "-taken.wav");
+            File.WriteAllText(taken, "other");
+            var oldFileName = model.AudioFileName;
+
+            // Home sets the title before it asks for the move.
+            model.AudioTitle = name + "-taken";
+            model.UpdateName(name + "-taken");
+
+            Assert.Equal(oldFileName, model.AudioFileName);
+            Assert.Equal(name, model.AudioTitle);
+            Assert.Equal("recording", File.ReadAllText(oldFileName));
+            Assert.Equal("other", File.ReadAllText(taken));
+        }
+
+        [Fact]
         public void DeleteRemovesTheFile()
         {
             model.Delete();

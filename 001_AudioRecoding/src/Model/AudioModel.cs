@@ -311,13 +311,18 @@ namespace AudioRecoding.Model
                 reader?.Dispose();
                 player = null;
                 reader = null;
-                // Moves the file: "memo" gives Documents\SpeakerRecording\memo.wav, and
-                // AudioFileName follows it.
-                string newAudioFileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "SpeakerRecording", title + ".wav");
+                // Moves the file and keeps its extension: "memo" gives
+                // Documents\SpeakerRecording\memo.wav for a .wav file, and AudioFileName follows it.
+                string newAudioFileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "SpeakerRecording", title + Path.GetExtension(AudioFileName));
                 File.Move(AudioFileName, newAudioFileName);
                 AudioFileName = newAudioFileName;
             }
-            catch { }
+            catch
+            {
+                // A move that fails, for example onto an existing file, leaves the file as it was,
+                // and the title goes back to its name, so the rename is not shown as done.
+                AudioTitle = Path.GetFileNameWithoutExtension(AudioFileName);
+            }
 
         }
     }

@@ -203,7 +203,10 @@ namespace AudioRecoding.View
                     txtBox.Text = renameAudioModel.AudioTitle;
                 }
             }
-            // Reached after both a successful rename and a refused duplicate.
+            // Reached after both a successful rename and a refused duplicate. The handlers added by
+            // menuRename_Click go with the edit, so a later rename of this row adds them once.
+            txtBox.LostFocus -= TxtBox_LostFocus;
+            txtBox.KeyDown -= TxtBox_KeyDown;
             renameAudioModel.IsRename = false;
         }
 
