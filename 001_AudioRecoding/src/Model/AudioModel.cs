@@ -108,8 +108,8 @@ namespace AudioRecoding.Model
             get { return currentTime; }
             set
             {
-                // Assigning this also seeks the reader. The polling task assigns the value it has
-                // just read, so that seek lands on the same position.
+                // Assigning this also seeks the reader. The polling task only updates the shown
+                // value, so playback is not re-seeked every poll.
                 Set(ref currentTime, value);
                 lock (readLock)
                 {
@@ -167,8 +167,9 @@ namespace AudioRecoding.Model
                     }
                     catch
                     {
-                        // Any failure to open or initialise removes this row from the Home list
-                        // and recomputes HasAudio.
+                        // Any failure to open or initialise releases the file, removes this row from
+                        // the Home list and recomputes HasAudio.
+                        reader?.Dispose();
                         CustomDialog dialog = new CustomDialog("文件打开失败", "文件不存在或已损坏", false)
                         {
                             Owner = Application.Current.MainWindow,
@@ -198,7 +199,7 @@ namespace AudioRecoding.Model
                                 {
                                     lock (readLock)
                                     {
-                                        CurrentTime = reader.CurrentTime;
+                                        Set(nameof(CurrentTime), ref currentTime, reader.CurrentTime);
                                     }
                                 });
 
@@ -212,7 +213,7 @@ namespace AudioRecoding.Model
                                 {
                                     lock (readLock)
                                     {
-                                        CurrentTime = reader.CurrentTime;
+                                        Set(nameof(CurrentTime), ref currentTime, reader.CurrentTime);
                                     }
                                 });
                             }
