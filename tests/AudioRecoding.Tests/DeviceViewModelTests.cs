@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -39,6 +40,18 @@ namespace AudioRecoding.Tests
             var italian = ReadOtherProducts("it-IT", out var italianTitles);
             Assert.Equal(new[] { "Screen Recorder", "Audio Converter" }, italianTitles);
             Assert.Equal("Other products", italian.TitleModel.OtherProducts);
+        }
+
+        [Fact]
+        public void SettingIsLoginRaisesItsOwnChange()
+        {
+            var viewModel = (DeviceViewModel)FormatterServices.GetUninitializedObject(typeof(DeviceViewModel));
+            var changed = new List<string>();
+            viewModel.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+
+            viewModel.IsLogin = true;
+
+            Assert.Equal(new[] { "IsLogin" }, changed);
         }
     }
 }

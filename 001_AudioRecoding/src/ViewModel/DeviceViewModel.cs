@@ -42,7 +42,7 @@ namespace AudioRecoding.ViewModel
         public bool IsLogin
         {
             get { return islogin; }
-            set { Set("islogin", ref islogin, value); }
+            set { Set(ref islogin, value); }
         }
 
         private string versionnumber = App.PackageVesion.ToString(3);
