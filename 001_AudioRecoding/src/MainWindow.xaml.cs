@@ -45,7 +45,7 @@ namespace AudioRecoding
         /// </summary>
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(new WindowInteropHelper(this).Handle);
+            using System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(new WindowInteropHelper(this).Handle);
             dpixRatio = g.DpiX / 96;
             title.CloseEvent += Title_CloseEvent;
             title.MaxEvent += Title_MaxEvent;

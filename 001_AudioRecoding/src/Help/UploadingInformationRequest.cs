@@ -92,9 +92,9 @@ namespace AudioRecoding.Help
                 return false;
             }
             JObject jsonObj = JObject.Parse(result);
-            // A non-empty reply counts as success unless it contains "succ" with a false value.
+            // A non-empty reply counts as success unless its "succ" field is false.
             // {"code":0} passes, {"succ":false} fails, and non-JSON text makes Parse throw.
-            return !result.Contains("succ") || Convert.ToBoolean(jsonObj["succ"]);
+            return jsonObj["succ"] == null || Convert.ToBoolean(jsonObj["succ"]);
         }
 
     }
