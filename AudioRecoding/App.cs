@@ -28,10 +28,10 @@ namespace AudioRecoding
 
         readonly public static Common.Core.WindowStatus PreviousWindowStatus = new Common.Core.WindowStatus();
 
-        readonly public static Version PackageVesion = Assembly.GetExecutingAssembly().GetName().Version;
+        readonly public static Version PackageVersion = Assembly.GetExecutingAssembly().GetName().Version;
         readonly public static GoogleAnalysis.Shared.DataServicesPlatform PackageChannel = GoogleAnalysis.Shared.DataServicesPlatform.Qihu360;
-        readonly public static NetPowAnalysisUnite.DataServicesPlatform NetPowPackageChanne = NetPowAnalysisUnite.DataServicesPlatform.YingYongBao;
-        private long UPdateTime;
+        readonly public static NetPowAnalysisUnite.DataServicesPlatform NetPowPackageChannel = NetPowAnalysisUnite.DataServicesPlatform.YingYongBao;
+        private long UpdateTime;
         public static long FirstInstallTime;
 
         private void Application_Startup(object sender, StartupEventArgs e)
@@ -44,7 +44,7 @@ namespace AudioRecoding
         {
             DirectoryInfo directory = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             // The install folder's last-write time serves as the update time.
-            UPdateTime = ((DateTimeOffset)directory.LastWriteTime).ToUnixTimeMilliseconds();
+            UpdateTime = ((DateTimeOffset)directory.LastWriteTime).ToUnixTimeMilliseconds();
 
             AudioRecoding.Properties.Settings settings = AudioRecoding.Properties.Settings.Default;
 
@@ -59,9 +59,9 @@ namespace AudioRecoding
             FirstInstallTime = ((DateTimeOffset)Convert.ToDateTime(settings["FirstInstallTime"])).ToUnixTimeMilliseconds();
 
 
-            GoogleAnalysis.Shared.AnalysisServices.Init(@"UA-XXXXXXXXX-X", @"录音软件", PackageVesion.ToString(3), PackageChannel);
+            GoogleAnalysis.Shared.AnalysisServices.Init(@"UA-XXXXXXXXX-X", @"录音软件", PackageVersion.ToString(3), PackageChannel);
 
-            NetPowAnalysisManager.ReportAppLaunch("YOUR_APP_ID", PackageVesion.ToString(3), NetPowPackageChanne, Convert.ToInt64(FirstInstallTime), UPdateTime, "AudioRecoding", false);
+            NetPowAnalysisManager.ReportAppLaunch("YOUR_APP_ID", PackageVersion.ToString(3), NetPowPackageChannel, Convert.ToInt64(FirstInstallTime), UpdateTime, "AudioRecoding", false);
 
             // Handlers are attached only after both services are set up, so reports go to
             // initialized services; errors thrown earlier are not reported.

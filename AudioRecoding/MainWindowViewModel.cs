@@ -88,8 +88,8 @@ namespace AudioRecoding
                     // A locked or undecodable file is the user's: it is skipped, not deleted.
                 }
             }
-            // Newest first by creation time; MixAudioAndVideo keeps this order by putting each new
-            // recording at the front.
+            // Newest first by creation time; MixMicrophoneAndSpeaker keeps this order by putting each
+            // new recording at the front.
             AudioModels = new ObservableCollection<AudioModel>(audioList.OrderByDescending(a => a.AudioCreateTime));
             HasAudio = AudioModels.Count > 0;
 
@@ -140,7 +140,7 @@ namespace AudioRecoding
 
             }
             // With nothing found, a placeholder with no ThisDevice is selected and AudioIsEnable
-            // is set to false. StartRecordCommandExcuted then starts no microphone capture.
+            // is set to false. StartRecordCommandExecuted then starts no microphone capture.
             if (audioDeviceList.Count == 0)
             {
                 AudioDeviceViewModel viewModel = new AudioDeviceViewModel();
@@ -286,14 +286,14 @@ namespace AudioRecoding
         {
             get
             {
-                return new RelayCommand<RecordSoundModel>(StartRecordCommandExcuted);
+                return new RelayCommand<RecordSoundModel>(StartRecordCommandExecuted);
             }
         }
         public RelayCommand PauseRecordCommand
         {
             get
             {
-                return new RelayCommand(PauseRecordCommandExcuted);
+                return new RelayCommand(PauseRecordCommandExecuted);
             }
         }
         /// <summary>
@@ -301,7 +301,7 @@ namespace AudioRecoding
         /// timer stops, so RecordTime and the time limit stand still. Start resumes into the same
         /// files.
         /// </summary>
-        private void PauseRecordCommandExcuted()
+        private void PauseRecordCommandExecuted()
         {
             StartRecord = true;
             PauseRecord = false;
@@ -314,7 +314,7 @@ namespace AudioRecoding
         {
             get
             {
-                return new RelayCommand(StopRecordCommandExcuted);
+                return new RelayCommand(StopRecordCommandExecuted);
             }
         }
         /// <summary>
@@ -322,7 +322,7 @@ namespace AudioRecoding
         /// RecordingStopped handler. The NotRecording check makes the later calls return early, so
         /// the mix thread starts only once per recording.
         /// </summary>
-        private void StopRecordCommandExcuted()
+        private void StopRecordCommandExecuted()
         {
             StartRecord = true;
             PauseRecord = false;
@@ -345,7 +345,7 @@ namespace AudioRecoding
             // is written.
             Thread thread = new Thread(() =>
             {
-                MixAudioAndVideo();
+                MixMicrophoneAndSpeaker();
             })
             { IsBackground = false };
             thread.Start();
@@ -363,7 +363,7 @@ namespace AudioRecoding
         /// Waits for the capture writers to be disposed, then mixes in the speaker file if one was
         /// recorded. The result replaces the microphone file under its numbered name.
         /// </summary>
-        private void MixAudioAndVideo()
+        private void MixMicrophoneAndSpeaker()
         {
             try
             {
@@ -389,7 +389,7 @@ namespace AudioRecoding
                     var mixedFileName = Path.Combine(outputFolder, GetFileName());
                     // Both files are read as float samples by AudioFileReader.
                     // MixingSampleProvider accepts them only if they share a sample rate and
-                    // channel count, which is why StartRecordCommandExcuted gives the microphone
+                    // channel count, which is why StartRecordCommandExecuted gives the microphone
                     // the speaker's WaveFormat.
                     using (var captureDevice = new AudioFileReader(fileName2))
                     using (var speakerAudio = new AudioFileReader(fileName3))
@@ -500,7 +500,7 @@ namespace AudioRecoding
         /// set them back to null, so each start after a full stop builds new captures and writers,
         /// and a start after a pause records on into the same files.
         /// </summary>
-        public void StartRecordCommandExcuted(RecordSoundModel model)
+        public void StartRecordCommandExecuted(RecordSoundModel model)
         {
             StartRecord = false;
             PauseRecord = true;
@@ -545,7 +545,7 @@ namespace AudioRecoding
                         SpeakerCapture.Dispose();
                         SpeakerCapture = null;
                         this.speakerCompleted = true;
-                        StopRecordCommandExcuted();
+                        StopRecordCommandExecuted();
                     };
 
                     SpeakerCapture.StartRecording();
@@ -591,7 +591,7 @@ namespace AudioRecoding
                         this.MicrophoneCapture.Dispose();
                         this.MicrophoneCapture = null;
                         this.microphoneCompleted = true;
-                        StopRecordCommandExcuted();
+                        StopRecordCommandExecuted();
                     };
 
                     MicrophoneCapture.StartRecording();
@@ -622,7 +622,7 @@ namespace AudioRecoding
                 var limitSeconds = limitMinutes * 60;
                 if (RecordTimeSpan.TotalSeconds > limitSeconds)
                 {
-                    StopRecordCommandExcuted();
+                    StopRecordCommandExecuted();
                 }
             }
         }

@@ -21,9 +21,9 @@ namespace AudioRecoding.Help
             Array.Copy(Convert.FromBase64String(vector), vectorKey, vectorKey.Length);
             // Rijndael.Create defaults to CBC mode, PKCS7 padding and a 128-bit block, which makes
             // this AES-256-CBC.
-            Rijndael rjindeal= Rijndael.Create();
+            Rijndael rijndael= Rijndael.Create();
             using (MemoryStream ms = new MemoryStream())
-            using (CryptoStream cs = new CryptoStream(ms, rjindeal.CreateEncryptor(realKey, vectorKey), CryptoStreamMode.Write))
+            using (CryptoStream cs = new CryptoStream(ms, rijndael.CreateEncryptor(realKey, vectorKey), CryptoStreamMode.Write))
             {
                 cs.Write(rawData, 0, rawData.Length);
                 cs.FlushFinalBlock();
@@ -43,9 +43,9 @@ namespace AudioRecoding.Help
     
             byte[] vectorKey = new byte[16];
             Array.Copy(Convert.FromBase64String(vector), vectorKey, vectorKey.Length);
-            Rijndael rjindeal = Rijndael.Create();
+            Rijndael rijndael = Rijndael.Create();
             using (MemoryStream ms = new MemoryStream(rawData))
-            using (CryptoStream cs = new CryptoStream(ms, rjindeal.CreateDecryptor(realKey, vectorKey), CryptoStreamMode.Read))
+            using (CryptoStream cs = new CryptoStream(ms, rijndael.CreateDecryptor(realKey, vectorKey), CryptoStreamMode.Read))
             using (MemoryStream mss = new MemoryStream())
             {
                 byte[] bty = new byte[1024];

@@ -67,7 +67,7 @@ namespace AudioRecoding.Help
             {
                 flavorName = "windows",
                 packagename = "windows.torlavex.audiorecoding",
-                versioncode = App.PackageVesion.ToString(3),
+                versioncode = App.PackageVersion.ToString(3),
             };
             suffix = "钝角";
             originalImgUrl = originalurl;

@@ -12,7 +12,7 @@ namespace TorlaVexApp
         /// <summary>
         /// 商店地址
         /// </summary>
-        public string StoreAddresss { get; set; }
+        public string StoreAddress { get; set; }
 
         /// <summary>
         /// 缩略图地址，为空时不显示图片

@@ -95,7 +95,7 @@ namespace AudioRecoding.View
                     // first found device.
                     this.comboWaveInDevice.ItemsSource = AudioDevices;//填充子控件，并不显示控件
                     this.comboWaveInDevice.DisplayMemberPath = "Description";
-                    audoiControl.IsEnabled = true;
+                    audioControl.IsEnabled = true;
                     this.comboWaveInDevice.SelectedIndex = 0;
                 }
                 else
@@ -115,7 +115,7 @@ namespace AudioRecoding.View
                 comboWaveInDevice.DisplayMemberPath = null;
                 comboWaveInDevice.Items.Clear();
                 comboWaveInDevice.Items.Add(LanguageHelper.GetValue("NullCaptureDevice"));
-                audoiControl.IsEnabled = false;
+                audioControl.IsEnabled = false;
                 comboWaveInDevice.SelectedIndex = 0;
             }));
         }

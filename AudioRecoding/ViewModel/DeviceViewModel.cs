@@ -45,7 +45,7 @@ namespace AudioRecoding.ViewModel
             set { Set(ref islogin, value); }
         }
 
-        private string versionnumber = App.PackageVesion.ToString(3);
+        private string versionnumber = App.PackageVersion.ToString(3);
 
         public string VersionNumber
         {
@@ -144,11 +144,11 @@ namespace AudioRecoding.ViewModel
             {
                 // Opens the product's store link through the shell, so a non-null product with a
                 // link is needed.
-                return new RelayCommand<Product>(obj => { Process.Start(obj.StoreAddresss); });
+                return new RelayCommand<Product>(obj => { Process.Start(obj.StoreAddress); });
             }
         }
 
-        public RelayCommand LoginComamnd
+        public RelayCommand LoginCommand
         {
             get
             {
@@ -194,7 +194,7 @@ namespace AudioRecoding.ViewModel
                 {
                     Title = productInformation.DisplayName,
                     Description = productInformation.Description,
-                    StoreAddresss = item.ProductHyperLink,
+                    StoreAddress = item.ProductHyperLink,
                     Image = item.ThumbBitmapSource
                 });
             }
