@@ -61,7 +61,7 @@ namespace AudioRecoding
 
             GoogleAnalysis.Shared.AnalysisServices.Init(@"UA-XXXXXXXXX-X", @"录音软件", PackageVersion.ToString(3), PackageChannel);
 
-            NetPowAnalysisManager.ReportAppLaunch("YOUR_APP_ID", PackageVersion.ToString(3), NetPowPackageChannel, Convert.ToInt64(FirstInstallTime), UpdateTime, "AudioRecoding", false);
+            NetPowAnalysisManager.ReportAppLaunch("YOUR_APP_ID", PackageVersion.ToString(3), NetPowPackageChannel, FirstInstallTime, UpdateTime, "AudioRecoding", false);
 
             // Handlers are attached only after both services are set up, so reports go to
             // initialized services; errors thrown earlier are not reported.
@@ -101,7 +101,7 @@ namespace AudioRecoding
                 AnalysisServices.SendExceptionTrack(fatalError.ToString(), false);
 
 
-                Exception ex = new Exception();
+                Exception ex;
                 // ExceptionObject need not be an Exception, so other thrown objects are wrapped by
                 // their text.
                 if (e.ExceptionObject is Exception exception1)

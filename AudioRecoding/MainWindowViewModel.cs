@@ -60,16 +60,15 @@ namespace AudioRecoding
             {
                 Directory.CreateDirectory(outputFolder);
             }
-            DirectoryInfo file = new DirectoryInfo(outputFolder);
-            var fileInfos = file.GetFiles();
+            DirectoryInfo directory = new DirectoryInfo(outputFolder);
+            var fileInfos = directory.GetFiles();
             var audioList = new List<AudioModel>();
             foreach (var fileInfo in fileInfos)
             {
                 try
                 {
                     var extName = Path.GetExtension(fileInfo.FullName);
-                    var types = audioTypes.Contains(extName);
-                    if (types)
+                    if (audioTypes.Contains(extName))
                     {
                         // Disposed at the end of this block, so the listed file is not left open.
                         using AudioFileReader reader = new AudioFileReader(fileInfo.FullName);
@@ -379,20 +378,19 @@ namespace AudioRecoding
                         Thread.Sleep(10);
                 }
 
-                var fileName1 = Path.Combine(outputFolder, captureDeviceFileName);
-                var fileName2 = Path.Combine(outputFolder, captureDeviceFileName);
+                var microphoneFileName = Path.Combine(outputFolder, captureDeviceFileName);
 
                 if (IsRecordSpeaker)
                 {
                     //Speaker 
-                    var fileName3 = Path.Combine(outputFolder, speakerCaptureFileName);
+                    var speakerFileName = Path.Combine(outputFolder, speakerCaptureFileName);
                     var mixedFileName = Path.Combine(outputFolder, GetFileName());
                     // Both files are read as float samples by AudioFileReader.
                     // MixingSampleProvider accepts them only if they share a sample rate and
                     // channel count, which is why StartRecordCommandExecuted gives the microphone
                     // the speaker's WaveFormat.
-                    using (var captureDevice = new AudioFileReader(fileName2))
-                    using (var speakerAudio = new AudioFileReader(fileName3))
+                    using (var captureDevice = new AudioFileReader(microphoneFileName))
+                    using (var speakerAudio = new AudioFileReader(speakerFileName))
                     {
 
                         var mixer = new MixingSampleProvider(new[] { captureDevice, speakerAudio });
@@ -401,13 +399,13 @@ namespace AudioRecoding
                         // numbered title stays the same.
                         WaveFileWriter.CreateWaveFile16(mixedFileName, mixer);
                     }
-                    File.Delete(fileName2);
-                    File.Delete(fileName3);
-                    File.Move(mixedFileName, fileName1);
+                    File.Delete(microphoneFileName);
+                    File.Delete(speakerFileName);
+                    File.Move(mixedFileName, microphoneFileName);
 
                 }
 
-                var audioModel = GetAudioModel(fileName1);
+                var audioModel = GetAudioModel(microphoneFileName);
 
                 // A file that cannot be reopened is reported in a dialog and deleted.
                 if (audioModel == null)
@@ -419,7 +417,7 @@ namespace AudioRecoding
                        customDialog.Owner = Application.Current.MainWindow;
                        customDialog.ShowDialog();
                    });
-                    File.Delete(fileName1);
+                    File.Delete(microphoneFileName);
                 }
                 else
                 {
@@ -638,25 +636,21 @@ namespace AudioRecoding
         /// </summary>
         string CreateFileName()
         {
-            DirectoryInfo file = new DirectoryInfo(outputFolder);
-            var fileInfos = file.GetFiles();
-            var audioList = new List<AudioModel>();
+            DirectoryInfo directory = new DirectoryInfo(outputFolder);
+            var fileInfos = directory.GetFiles();
             int index = 0;
-            string fileName = "";
             string name = Common.Core.LanguageHelper.GetValue("AudioRecord");
             foreach (var fileInfo in fileInfos)
             {
-                var fileName1 = Path.GetFileNameWithoutExtension(fileInfo.FullName);
-                if (fileName1.StartsWith(name))
+                var existingName = Path.GetFileNameWithoutExtension(fileInfo.FullName);
+                if (existingName.StartsWith(name))
                 {
                     index += 1;
                 }
             }
 
             FileName(fileInfos, name, index, out string uniqueName);
-            fileName = uniqueName;
-            fileName = fileName + ".wav";
-            return fileName;
+            return uniqueName + ".wav";
         }
 
         /// <summary>

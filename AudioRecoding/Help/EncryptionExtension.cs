@@ -56,8 +56,7 @@ namespace AudioRecoding.Help
                 {
                     mss.Write(bty, 0, len);
                 }
-                var buffer = mss.ToArray();
-                return Convert.ToBase64String(buffer);
+                return Convert.ToBase64String(mss.ToArray());
             }
         }
 
@@ -119,7 +118,7 @@ namespace AudioRecoding.Help
                     // because padding only shrinks the output. One Read call takes the whole
                     // result.
                     byte[] byReadBTY = new byte[rawData.Length + 32];
-                    int byReadLength = cs.Read(byReadBTY, 0, rawData.Length + 32);
+                    int byReadLength = cs.Read(byReadBTY, 0, byReadBTY.Length);
                     byte[] bty = new byte[byReadLength];
                     Array.Copy(byReadBTY, 0, bty, 0, byReadLength);
                     rij.Clear();

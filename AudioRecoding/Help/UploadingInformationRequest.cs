@@ -71,8 +71,7 @@ namespace AudioRecoding.Help
                     // StringContent defaults to text/plain in UTF-8, not application/json.
                     var response = await client.PostAsync(UploadingURL, new StringContent(content));
                     var responseString = await response.Content.ReadAsStringAsync();
-                    var result = IsResultOK(responseString);
-                    if (result)
+                    if (IsResultOK(responseString))
                     {
                         return true;
                     }

@@ -172,11 +172,11 @@ namespace AudioRecoding.ViewModel
             var products = JsonConvert.DeserializeObject<List<ProductModel>>(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Products.json")));
             var lang = LanguageHelper.GetLanguage(LanguageHelper.Getlanguage);
             TitleModel = ProductService.GetTitleModel(lang);
-            var si = new List<string>() { "zh-CN", "ja-JP", "ko-KR", "ru-RU", "fr-FR", "de-DE", "th-TH", "vi-VN", "es-ES", "pt-PT", "en-US" };
+            var cultureNames = new List<string>() { "zh-CN", "ja-JP", "ko-KR", "ru-RU", "fr-FR", "de-DE", "th-TH", "vi-VN", "es-ES", "pt-PT", "en-US" };
             // Maps a short language code to the first full culture name that starts with it, for
             // example "ja" becomes "ja-JP"; it becomes null when no culture matches.
-            lang = si.Find(item => item.StartsWith(lang));
-            List<Product> ds = new List<Product>();
+            lang = cultureNames.Find(item => item.StartsWith(lang));
+            List<Product> productList = new List<Product>();
             foreach (var item in products)
             {
                 ProductInformationModel productInformation = null;
@@ -190,7 +190,7 @@ namespace AudioRecoding.ViewModel
                 {
                     productInformation = item.MultiLanguageDictionary["en-US"];
                 }
-                ds.Add(new Product()
+                productList.Add(new Product()
                 {
                     Title = productInformation.DisplayName,
                     Description = productInformation.Description,
@@ -198,7 +198,7 @@ namespace AudioRecoding.ViewModel
                     Image = item.ThumbBitmapSource
                 });
             }
-            OtherProducts = new ObservableCollection<Product>(ds);
+            OtherProducts = new ObservableCollection<Product>(productList);
         }
         private ObservableCollection<Product> otherProducts;
 
